@@ -115,8 +115,7 @@ namespace Brironix.UISigma
 				}
 				set
 				{
-					// The cast to ITransaction relies on the concrete type implementing it.
-					if (((ITransaction)this).State == TransactionState.InProgress)
+					if (_actionTransaction.State == TransactionState.InProgress)
 						_newValue = value;
 					else
 						_oldValue = value;

@@ -5,8 +5,8 @@ namespace Brironix.UISigma
 {
 	/// <summary>
 	/// Runs one state machine over an int field: Initial -&gt; InProgress -&gt; Committing or
-	/// RollingBack -&gt; Initial on success, Failed on failure. Clear forces Initial from any
-	/// state, including Failed.
+	/// RollingBack -&gt; Initial on success, Error on failure. Clear forces Initial from any
+	/// state, including Error.
 	/// </summary>
 	public class Transaction: ITransaction
 	{
@@ -88,7 +88,7 @@ namespace Brironix.UISigma
 			}
 			else
 			{
-				if (Interlocked.CompareExchange(ref _state, (int)TransactionState.Failed, (int)TransactionState.Committing) != (int)TransactionState.Committing)
+				if (Interlocked.CompareExchange(ref _state, (int)TransactionState.Error, (int)TransactionState.Committing) != (int)TransactionState.Committing)
 					throw new TransactionStateException("EndCommit() could be called only for Transaction in Committing state");
 			}
 		}
@@ -107,12 +107,12 @@ namespace Brironix.UISigma
 			}
 			else
 			{
-				if (Interlocked.CompareExchange(ref _state, (int)TransactionState.Failed, (int)TransactionState.RollingBack) != (int)TransactionState.RollingBack)
+				if (Interlocked.CompareExchange(ref _state, (int)TransactionState.Error, (int)TransactionState.RollingBack) != (int)TransactionState.RollingBack)
 					throw new TransactionStateException("EndRollback() could be called only for Transaction in RollingBack state");
 			}
 		}
 		/// <summary>
-		/// Unconditional reset; it is the only way out of Failed.
+		/// Unconditional reset; it is the only way out of Error.
 		/// </summary>
 		protected void Clear()
 		{
@@ -152,7 +152,7 @@ namespace Brironix.UISigma
 			catch(TransactionException ex)
 			{
 				Tracer.Write(ex);
-				// The failure is traced and the state moves to Failed instead of Initial; only
+				// The failure is traced and the state moves to Error instead of Initial; only
 				// Clear makes this transaction usable again.
 				EndCommit(false);
 				return;

@@ -29,7 +29,6 @@ namespace Brironix.UISigma
 				else
 					result += " ";
 				result += "] = '";
-				result += " = '";
 				result += item.Value;
 				result += "'";
 				return result;

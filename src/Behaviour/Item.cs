@@ -54,7 +54,7 @@ namespace Brironix.UISigma.Behaviour
 		private StringCollection m_objErrNumSet=new StringCollection();  
 
 		private bool m_blnRequiredWhenEmpty = false;
-		public Object[] Rsc = new Object[2];
+		public object[] Rsc = new object[2];
 		private NameValueCollection m_colDataIDs = new NameValueCollection();
 		/// <summary>
 		/// 
@@ -693,6 +693,16 @@ namespace Brironix.UISigma.Behaviour
                     EndCommit(true);
 			}
 			#endregion
+
+			/// <summary>
+			/// Makes the commit validate the item as a user change, as Update does when no
+			/// transaction is in progress.
+			/// </summary>
+			public ValidateTransaction(Item item)
+				: base(item, typeof(Item).GetMethod("OnValidate", new Type[] { typeof(object), typeof(ItemValidateEventArgs) }),
+					new object[] { null, new ItemValidateEventArgs(true) })
+			{
+			}
 
 			private IItem Item
 			{

@@ -11,7 +11,7 @@ namespace Brironix.UISigma.Behaviour {
 	/// <summary>
 	/// Holds the old and new values captured when constructed.
 	/// </summary>
-	public class ValueChangedEventArgs : EventArgs {
+	public partial class ValueChangedEventArgs : EventArgs {
 		public ValueChangedEventArgs(object oldVal, object currVal) {
 			m_objOld = oldVal;
 			m_objNew = currVal;
@@ -37,7 +37,7 @@ namespace Brironix.UISigma.Behaviour {
 	/// <summary>
 	/// Carries the validation mode.
 	/// </summary>
-	public class ItemValidateEventArgs : EventArgs {
+	public partial class ItemValidateEventArgs : EventArgs {
 		public ItemValidateEventArgs(ValidationMode validMode) {
 			m_validMode = validMode;
 		}
@@ -57,7 +57,7 @@ namespace Brironix.UISigma.Behaviour {
 	/// <summary>
 	/// Carries the affected item set.
 	/// </summary>
-	public class ItemSetListEventArgs : EventArgs {
+	public partial class ItemSetListEventArgs {
 		public ItemSetListEventArgs(IItemSet objItemSet) {
 			m_objItemSet = objItemSet;
 		}
@@ -79,7 +79,7 @@ namespace Brironix.UISigma.Behaviour {
 	/// <summary>
 	/// Carries the affected item.
 	/// </summary>
-	public class ItemEventArgs : EventArgs {
+	public partial class ItemEventArgs : EventArgs {
 		public ItemEventArgs(IItem objItem) {
 			m_objItem = objItem;
 		}

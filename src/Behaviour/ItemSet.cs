@@ -150,7 +150,7 @@ namespace Brironix.UISigma.Behaviour
 		{
 			get
 			{
-				return m_objModel;
+				return GetModel();
 			}
 		}
 
@@ -1914,10 +1914,8 @@ namespace Brironix.UISigma.Behaviour
 		/// </returns>
 		public object Find(string key, SortedList position)
 		{
-			// This dereferences the model field directly and does not resolve it first as GetModel
-			// does.
-			if(key == m_objModel.Name)
-				return m_objModel;
+			if(key == GetModel().Name)
+				return GetModel();
 			
 			object objItem = this[key];
 			if(objItem == null)

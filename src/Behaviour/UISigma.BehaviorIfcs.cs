@@ -7,7 +7,7 @@ using System.Collections.Specialized;
 #region class UISigma.Behaviour.ItemEventArgs - Arguments of item events
 namespace Brironix.UISigma.Behaviour
 {
-	public class ItemEventArgs : EventArgs
+	public partial class ItemEventArgs : EventArgs
 	{
 		#region Properties DataID
 		public string DataID
@@ -37,7 +37,7 @@ namespace Brironix.UISigma.Behaviour
 
 namespace Brironix.UISigma.Behaviour
 {
-	public class ItemSetListEventArgs : ItemEventArgs
+	public partial class ItemSetListEventArgs : ItemEventArgs
 	{
 		#region Constructors
 		public ItemSetListEventArgs()
@@ -86,7 +86,7 @@ namespace Brironix.UISigma.Behaviour
 #region class UISigma.Behaviour.ItemValidateEventArgs - Arguments of item validate events
 namespace Brironix.UISigma.Behaviour
 {
-	public class ItemValidateEventArgs : EventArgs
+	public partial class ItemValidateEventArgs : EventArgs
 	{
 		#region Constructors
 		private ItemValidateEventArgs()

@@ -5,14 +5,14 @@ namespace Brironix.UISigma.Behaviour
 	/// <summary>
 	/// Summary description for ValueChangedEventArgs.
 	/// </summary>
-	public class ValueChangedEventArgs : EventArgs
+	public partial class ValueChangedEventArgs : EventArgs
 	{
 		#region Static
 
 		/// <summary>
 		/// Carries no data, so one shared instance is reused for every event.
 		/// </summary>
-		private static ValueChangedEventArgs _empty = new ValueChangedEventArgs();
+		private static ValueChangedEventArgs _empty = new ValueChangedEventArgs(null, null);
 
 		public static ValueChangedEventArgs Empty
 		{
