@@ -575,12 +575,6 @@ namespace Brironix.UISigma.Behaviour
 			xrSettings.ValidationType = ValidationType.None;
 			XmlReader reader = XmlReader.Create(xReader, xrSettings);
 
-			// The whole document is consumed here before Load. Load then receives a reader already
-			// at its end.
-			while(reader.Read())
-			{
-			}
-
 			XmlDocument xmlDoc = new XmlDocument();
 
 			xmlDoc.Load(reader);

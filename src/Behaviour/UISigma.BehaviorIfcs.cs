@@ -895,8 +895,8 @@ namespace Brironix.UISigma.Behaviour
         public void ApplyPrintManagerResponce(XmlDocument objXmlDoc)
         {
             XmlNamespaceManager objNsMgr = new XmlNamespaceManager(objXmlDoc.NameTable);
-            objNsMgr.AddNamespace("msg", "http://vendor.example/InternalMessage/1.1");
-            objNsMgr.AddNamespace("dta", "http://erp.example/PrintManagerResponse/1.1");
+            objNsMgr.AddNamespace("msg", XmlHelper.MsgNamespaceUri);
+            objNsMgr.AddNamespace("dta", XmlHelper.PrintRespNamespaceUri);
             XmlNode xn, xnResult;
             XmlNode xnStateDetails = objXmlDoc.SelectSingleNode("/msg:msg/msg:req/msg:dta/dta:PrintManagerResponse/dta:SessStateDetails", objNsMgr);
             if (xnStateDetails != null)
@@ -1067,16 +1067,16 @@ namespace Brironix.UISigma.Behaviour
         {
             // The session ID is escaped with SecurityElement.Escape so characters such as & or <
             // cannot break the request XML.
-            return "<msg:msg xsi:schemaLocation=\"http://vendor.example/InternalMessage/1.1 http://schemas.example/schemas/vendor/ScaInternalMsg.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:msg=\"http://vendor.example/InternalMessage/1.1\"><msg:req tag=\"Print Manager\"><msg:ctx><PrintSession><ID>"
+            return "<msg:msg xsi:schemaLocation=\"" + XmlHelper.MsgNamespaceUri + " " + XmlHelper.MsgSchemaLocation + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:msg=\"" + XmlHelper.MsgNamespaceUri + "\"><msg:req tag=\"Print Manager\"><msg:ctx><PrintSession><ID>"
                 + System.Security.SecurityElement.Escape(strPrintSessionID)
-                + "</ID></PrintSession></msg:ctx><msg:dta><dta:PrintManagerRequest xsi:schemaLocation=\"http://erp.example/PrintManagerRequest/1.1 http://schemas.example/Schemas/erp/1.1/PrintManagerRequest.xsd\" xmlns:dta=\"http://erp.example/PrintManagerRequest/1.1\"><dta:GetSessState><dta:GetStateDetails/></dta:GetSessState></dta:PrintManagerRequest></msg:dta></msg:req></msg:msg>";
+                + "</ID></PrintSession></msg:ctx><msg:dta><dta:PrintManagerRequest xsi:schemaLocation=\"" + XmlHelper.PrintReqNamespaceUri + " " + XmlHelper.PrintReqSchemaLocation + "\" xmlns:dta=\"" + XmlHelper.PrintReqNamespaceUri + "\"><dta:GetSessState><dta:GetStateDetails/></dta:GetSessState></dta:PrintManagerRequest></msg:dta></msg:req></msg:msg>";
         }
 
         protected static string GenerateCancelRequest(string strPrintSessionID)
         {
-            return "<msg:msg xsi:schemaLocation=\"http://vendor.example/InternalMessage/1.1 http://schemas.example/schemas/vendor/ScaInternalMsg.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:msg=\"http://vendor.example/InternalMessage/1.1\"><msg:req tag=\"Print Manager\"><msg:ctx><PrintSession><ID>"
+            return "<msg:msg xsi:schemaLocation=\"" + XmlHelper.MsgNamespaceUri + " " + XmlHelper.MsgSchemaLocation + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:msg=\"" + XmlHelper.MsgNamespaceUri + "\"><msg:req tag=\"Print Manager\"><msg:ctx><PrintSession><ID>"
                 + System.Security.SecurityElement.Escape(strPrintSessionID)
-                + "</ID></PrintSession></msg:ctx><msg:dta><dta:PrintManagerRequest xsi:schemaLocation=\"http://erp.example/PrintManagerRequest/1.1 http://schemas.example/Schemas/erp/1.1/PrintManagerRequest.xsd\" xmlns:dta=\"http://erp.example/PrintManagerRequest/1.1\"><dta:CancelSession/></dta:PrintManagerRequest></msg:dta></msg:req></msg:msg>";
+                + "</ID></PrintSession></msg:ctx><msg:dta><dta:PrintManagerRequest xsi:schemaLocation=\"" + XmlHelper.PrintReqNamespaceUri + " " + XmlHelper.PrintReqSchemaLocation + "\" xmlns:dta=\"" + XmlHelper.PrintReqNamespaceUri + "\"><dta:CancelSession/></dta:PrintManagerRequest></msg:dta></msg:req></msg:msg>";
         }
 
         /// <summary>
@@ -1089,7 +1089,7 @@ namespace Brironix.UISigma.Behaviour
             XmlDocument objRequestXmlDoc = new XmlDocument();
             objRequestXmlDoc.LoadXml(strRequestXml);
             XmlNamespaceManager objNsMgr = new XmlNamespaceManager(objRequestXmlDoc.NameTable);
-            objNsMgr.AddNamespace("msg", "http://vendor.example/InternalMessage/1.1");
+            objNsMgr.AddNamespace("msg", XmlHelper.MsgNamespaceUri);
             
             XmlDataInfo.FillCtxNode(objRequestXmlDoc.SelectSingleNode("/msg:msg/msg:req/msg:ctx", objNsMgr), objParams);
 

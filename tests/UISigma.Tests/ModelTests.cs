@@ -30,7 +30,7 @@ namespace Brironix.UISigma.Tests
 			ArrayList objNames = new ArrayList();
 			foreach (IItem objItem in new ModelItems(objForm))
 				objNames.Add(objItem.Name);
-			Assert.Equal(4, objNames.Count);
+			Assert.Equal(6, objNames.Count);
 			Assert.True(objNames.Contains("Qty"));
 
 			string strDump = objModel.Dump();

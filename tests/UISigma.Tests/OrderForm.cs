@@ -13,11 +13,38 @@ namespace Brironix.UISigma.Tests
 	{
 		public OrderForm(NameValueCollection objParams) : base(objParams)
 		{
-			Add("Number", new Item("Number"), "Order", "/Order/Number");
-			Add("Customer", new Item("Customer"), "Order", "/Order/Customer");
+			Add("Number", new Item("Number"), "Order", "/Order/Number", true);
+			Add("Customer", new Item("Customer"), "Order", "/Order/Customer", true);
+			Add("OrderDate", new Item("OrderDate"), "Order", "/Order/OrderDate", true);
+			Add("Currency", new Item("Currency"), "Order", "/Order/@currency", true);
 			ItemSetList objLines = new ItemSetList("Lines");
 			objLines.Add(new LineSet(objParams, this));
-			Add("Lines", objLines, "Order", "/Order/Line");
+			Add("Lines", objLines, "Order", "/Order/Line", true);
+			objLines.DataBinding += delegate(object sender, ItemSetListEventArgs e) { objLines.ScaBind(e.OperType, e.Index); };
+			BindItems(this);
+		}
+
+		/// <summary>
+		/// Writes each item's value into the data document when it changes.
+		/// </summary>
+		public static void BindItems(ItemSet objSet)
+		{
+			foreach (object objChild in (System.Collections.IEnumerable)objSet)
+			{
+				Item objItem = objChild as Item;
+				if (objItem != null)
+					objItem.DataBinding += delegate(object sender, System.EventArgs e) { ((OrderForm)objSet.GetModel()).Bind(objItem); };
+			}
+		}
+
+		public void Bind(Item objItem)
+		{
+			ScaBind(objItem);
+		}
+
+		public void UnBind(string strDataID)
+		{
+			ScaUnBind(this, strDataID);
 		}
 
 		public override ItemSet CloneItemSet()
@@ -34,8 +61,9 @@ namespace Brironix.UISigma.Tests
 		public LineSet(NameValueCollection objParams, ModelBase objModel) : base(objModel)
 		{
 			Params = objParams;
-			Add("Product", new Item("Product"), "Order", "Product");
-			Add("Qty", new Item("Qty"), "Order", "Qty");
+			Add("Product", new Item("Product"), "Order", "Product", true);
+			Add("Qty", new Item("Qty"), "Order", "Qty", true);
+			OrderForm.BindItems(this);
 		}
 
 		public override ItemSet CloneItemSet()
