@@ -289,14 +289,16 @@ namespace Brironix.UISigma.Behaviour
 		{
 			objItem.ErrSumSev = SevLevel.Empty;
 			objItem.ErrSumDescr = "";
+			// The record and key go inside the Lock or Unlock element.
+			string strOperation = blnLock ? "Lock" : "Unlock";
 			try
 			{
 				XmlDocument objXmlReqDoc = FindXmlDataInfo(objItem.DataID).GenerateRequest("Lock Manager", 0, 0, Params, null, new string[][]
 					{
 						new string[]{"LockRequest", "http://www.syrarel.net/LockRequest/1.1", ""},
-						new string[]{"LockRequest", "Tag", blnLock ? "Lock" : "Unlock"},
-						new string[]{"Lock", "Tag", "RID", RID},
-						new string[]{"Lock", "Tag", "LKey", LKey}
+						new string[]{"LockRequest", "Tag", strOperation},
+						new string[]{strOperation, "Tag", "RID", RID},
+						new string[]{strOperation, "Tag", "LKey", LKey}
 					});
 				XmlDocument objXmlRespDoc = CallWebService(Params, objXmlReqDoc);
 				ProcessWebServiceError(objItem, objXmlRespDoc, RscDataStorage, Params["usrlan"]);
