@@ -5,6 +5,9 @@ using Brironix.UISigma.Behaviour;
 using Brironix.UISigma.Stubs;
 using Xunit;
 
+// The schema registry is process-wide and not thread-safe, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Brironix.UISigma.Tests
 {
 	/// <summary>
