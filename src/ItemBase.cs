@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Data;
+using System.Reflection;
 
 namespace Brironix.UISigma
 {
@@ -105,7 +106,7 @@ namespace Brironix.UISigma
 
 			/// <summary>
 			/// Reads always return the committed value; while the transaction is in progress a
-			/// write goes to _newValue, which this class never copies back.
+			/// write goes to _newValue, which the transaction's commit copies back.
 			/// </summary>
 			object IMyItem.Val
 			{
@@ -116,10 +117,20 @@ namespace Brironix.UISigma
 				set
 				{
 					if (_actionTransaction.State == TransactionState.InProgress)
+					{
 						_newValue = value;
+						ITransaction transaction = new MethodCallTransaction(this, typeof(ItemBase).GetMethod("CommitValue", BindingFlags.NonPublic | BindingFlags.Instance), new object[0]);
+						transaction.Begin();
+						ActionTransaction.Transactions.Insert(transaction);
+					}
 					else
 						_oldValue = value;
 				}
+			}
+
+			private void CommitValue()
+			{
+				_oldValue = _newValue;
 			}
 
 			IErrors IMyItem.Errors
@@ -149,7 +160,7 @@ namespace Brironix.UISigma
 
 			/// <summary>
 			/// Handler exceptions are caught and traced so a failing subscriber cannot break the
-			/// caller; the old and new values are not passed on.
+			/// caller.
 			/// </summary>
 			public event ValueChangedEventHandler ValueChanged;
 			
@@ -159,7 +170,7 @@ namespace Brironix.UISigma
 				{
 					try
 					{
-						ValueChanged(this, ValueChangedEventArgs.Empty);
+						ValueChanged(this, new ValueChangedEventArgs(oldVal, newVal));
 					}
 					catch (Exception ex)
 					{

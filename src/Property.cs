@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 namespace Brironix.UISigma {
 	#region Property
 	/// <summary>
-	/// Named value owned by an object; setting Value does not raise ValueChanged.
+	/// Named value owned by an object; setting Value raises ValueChanged when the value changes.
 	/// </summary>
 	public class Property : Object, IProperty {
 		#region Member variables
@@ -55,7 +55,11 @@ namespace Brironix.UISigma {
 		#region IProperty.Value
 		object IProperty.Value {
 			get {return _value;}
-			set {_value = value;}
+			set {
+				object oldValue = _value;
+				_value = value;
+				if (!Equals(oldValue, value)) RaiseValueChanged(oldValue, value);
+			}
 		} // IProperty.Value
 		#endregion
 

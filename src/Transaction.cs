@@ -143,11 +143,10 @@ namespace Brironix.UISigma
 			BeginCommit();
 			try
 			{
-				// Reflection wraps exceptions thrown by the invoked method in
-				// TargetInvocationException, so only a TransactionException thrown by Invoke
-				// itself reaches this catch; any other exception escapes with the state left at
+				// The method's own exception is not wrapped, so a TransactionException it throws
+				// reaches this catch; any other exception escapes with the state left at
 				// Committing.
-				_method.Invoke(_owner, _parameters);
+				_method.Invoke(_owner, BindingFlags.DoNotWrapExceptions, null, _parameters, null);
 			}
 			catch(TransactionException ex)
 			{

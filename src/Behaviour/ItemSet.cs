@@ -1310,6 +1310,9 @@ namespace Brironix.UISigma.Behaviour
 		{
 			try
 			{
+				objItem.ErrSumSev = SevLevel.Empty;
+				objItem.ErrSumDescr = "";
+
 				XmlDataInfo xmlConfig = FindXmlDataInfo(strDataID);
 				XmlDocument xmlReqDoc = xmlConfig.GeneratePrintRequest(strScaReqID, strPrintManager, strPrintedDocument, strBusinessDest, intLifeTime, intBatchSize,
 					Params, exportFormat, cfg, strScaReqData);

@@ -517,14 +517,13 @@ namespace Brironix.UISigma.Behaviour
 			oNode.InnerText = strRepExecPlanSet;
 			objCtxElement.AppendChild(oNode);
 
-			// Any non-empty exportFormat asks for export, but the attribute written is always
-			// "PDF".
+			// Any non-empty exportFormat asks for export in that format.
 			if (exportFormat != string.Empty)
 			{
 				oNode = objXmlDoc.CreateElement("PrintDestination");
 				XmlNode oSubNode = objXmlDoc.CreateElement("Export");
 				XmlAttribute attr = objXmlDoc.CreateAttribute("exportFormat");
-				attr.Value = "PDF";
+				attr.Value = exportFormat;
 				oSubNode.Attributes.Append(attr);
 				oNode.AppendChild(oSubNode);
 

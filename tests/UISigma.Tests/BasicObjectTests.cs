@@ -22,7 +22,7 @@ namespace Brironix.UISigma.Tests
 
 			public void Fail()
 			{
-				throw new System.InvalidOperationException("fails");
+				throw new CommitException("fails");
 			}
 		}
 
@@ -63,13 +63,14 @@ namespace Brironix.UISigma.Tests
 			Counter objCounter = new Counter();
 			ComplexTransaction objComplex = new ComplexTransaction(objCounter);
 			objComplex.Begin();
-			foreach (string strMethod in new string[] { "Fail", "Count" })
+			ITransaction objFail = Call(objCounter, "Fail");
+			foreach (ITransaction objCall in new ITransaction[] { objFail, Call(objCounter, "Count") })
 			{
-				ITransaction objCall = Call(objCounter, strMethod);
 				objCall.Begin();
 				objComplex.Transactions.Insert(objCall);
 			}
 			objComplex.Commit();
+			Assert.Equal(TransactionState.Error, objFail.State);
 			Assert.Equal(TransactionState.Error, objComplex.State);
 			Assert.Equal(0, objCounter.Calls);
 			objComplex.Clear();
@@ -107,7 +108,11 @@ namespace Brironix.UISigma.Tests
 		{
 			OrderForm objForm = new OrderForm(new NameValueCollection());
 			IProperty objProperty = new Property("Colour", objForm);
+			string strChanges = "";
+			((Property)objProperty).ValueChanged += delegate(IProperty objSender, object objOld, object objNew) { strChanges += objOld + ">" + objNew + ";"; };
 			objProperty.Value = "red";
+			objProperty.Value = "red";
+			Assert.Equal(">red;", strChanges);
 			IProperties objProperties = new Properties(objForm);
 			((Properties)objProperties).Add(objProperty);
 			Assert.Equal("red", objProperties["Colour"].Value);
@@ -127,8 +132,14 @@ namespace Brironix.UISigma.Tests
 			((IObject)objBase).ActionTransaction.Begin();
 			objBase.Val = 6;
 			Assert.Equal(5, objBase.Val);
+			((IObject)objBase).ActionTransaction.Commit();
+			Assert.Equal(6, objBase.Val);
 
 			Item objNumber = objForm.Item("Number");
+			objNumber.Value = "A1";
+			objNumber.ValueChanged += delegate(IItem objItem, ValueChangedEventArgs e) { strChanges += e.Old + ">" + e.New + ";"; };
+			objNumber.Value = "A2";
+			Assert.Equal(">red;A1>A2;", strChanges);
 			objNumber.Validate += delegate(object sender, ItemValidateEventArgs e) { throw new System.Exception("handler broke"); };
 			objNumber.OnValidate(null, new ItemValidateEventArgs(false));
 			IError objError = (IError)((IMyItem)objNumber).Errors.Cast<object>().Single();

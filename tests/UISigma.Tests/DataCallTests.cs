@@ -209,7 +209,8 @@ namespace Brironix.UISigma.Tests
 		{
 			OrderListForm objForm = NewForm();
 			Item objResult = objForm.Item("Result");
-			Assert.True(objForm.ScaPrint(objResult, "Orders", "Order Manager", "Print Manager", "SO/Reports/OrderList", 60, 2, "PDF", "Archive", null,
+			Assert.Same(SevLevel.FatalError, objForm.ScaPrint(objResult, "Orders", "Nobody", "Print Manager", "SO/Reports/OrderList", 60, 2, "PDF", "Archive", null, OrdersRoot));
+			Assert.True(objForm.ScaPrint(objResult, "Orders", "Order Manager", "Print Manager", "SO/Reports/OrderList", 60, 2, "RTF", "Archive", null,
 				OrdersRoot, new string[] { "Orders", "Tag", "Customer", "ACME" }).IsEmpty());
 			ModelPrintMonitor objMonitor = objForm.PrintMonitor;
 			Assert.Equal(PrintingState.DataRetrieving, objMonitor.State);
@@ -223,7 +224,7 @@ namespace Brironix.UISigma.Tests
 			}
 			while (objState.State != PrintingState.PrintReady && objStates.Count < 10);
 			Assert.Equal(new object[] { "DataRetrieving:2:0", "DataRetrieving:3:0", "RepDataReady:0:1", "PrintReady:0:1" }, objStates.ToArray());
-			Assert.EndsWith("/OrderList.pdf", objState.FileUrls[0]);
+			Assert.EndsWith("/OrderList.rtf", objState.FileUrls[0]);
 			Assert.Equal(PrintingState.Cancelled, PrintStatusPolling.CancelSession(objMonitor, objForm.Params).State);
 
 			objForm.Params["prnid"] = "P-unknown";
