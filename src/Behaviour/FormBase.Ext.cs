@@ -812,13 +812,9 @@ namespace Brironix.UISigma.Behaviour
 			}
 		}
 
-		/// <summary>
-		/// Hashtable.Contains checks keys, so passing a model object matches only if it was itself
-		/// used as a key.
-		/// </summary>
 		bool IModels.Contains(IModel model)
 		{
-			return Contains(model);
+			return ContainsValue(model);
 		}
 
 		/// <summary>

@@ -747,10 +747,10 @@ namespace Brironix.UISigma.Behaviour
 				m_blnRequiredWhenEmpty = objSchemaElement.MinOccurs > 0;
 			}
 
-			if (objSchemaElement.SchemaType == null) return false;
-			if (objSchemaElement.SchemaType.GetType() != typeof(XmlSchemaSimpleType)) return false;
+			if (objSchemaElement.ElementSchemaType == null) return false;
+			if (objSchemaElement.ElementSchemaType.GetType() != typeof(XmlSchemaSimpleType)) return false;
 
-			return AddRestrictions((XmlSchemaSimpleType)objSchemaElement.SchemaType);
+			return AddRestrictions((XmlSchemaSimpleType)objSchemaElement.ElementSchemaType);
 		}
 
 		/// <summary>
@@ -764,10 +764,10 @@ namespace Brironix.UISigma.Behaviour
 				m_blnRequiredWhenEmpty = objSchemaAttribute.Use == XmlSchemaUse.Required;
 			}
 
-			if (objSchemaAttribute.SchemaType == null) return false;
-			if (objSchemaAttribute.SchemaType.GetType() != typeof(XmlSchemaSimpleType)) return false;
+			if (objSchemaAttribute.AttributeSchemaType == null) return false;
+			if (objSchemaAttribute.AttributeSchemaType.GetType() != typeof(XmlSchemaSimpleType)) return false;
 
-			return AddRestrictions((XmlSchemaSimpleType)objSchemaAttribute.SchemaType);
+			return AddRestrictions((XmlSchemaSimpleType)objSchemaAttribute.AttributeSchemaType);
 		}
 
 		/// <summary>
@@ -884,7 +884,7 @@ namespace Brironix.UISigma.Behaviour
 				{
 					for(int i=0;i<Patterns.Count;i++)
 					{
-						Regex objRegex = new Regex(Patterns[i].ToString());
+						Regex objRegex = new Regex("^(?:" + Patterns[i].ToString() + ")\\z");
 						if(!objRegex.Match(m_strValue).Success)
 						{
 							param=Patterns[i].ToString();

@@ -369,7 +369,8 @@ namespace Brironix.UISigma.Behaviour
 							path = "/"+curRoot+path;
 						}
 					}
-					path = "/"+strScaReqData[0][0]+path;
+					if(path != "/"+strScaReqData[0][0] && !path.StartsWith("/"+strScaReqData[0][0]+"/"))
+						path = "/"+strScaReqData[0][0]+path;
 					try
 					{
 						if(isRefferAttr)

@@ -47,6 +47,9 @@ namespace Brironix.UISigma.Tests
 			Assert.Equal(4, objDiscount.TotalDigits);
 			Assert.Equal(2, objDiscount.FractionDigits);
 			Assert.False(objDiscount.RequiredWhenEmpty);
+			Item objCustomer = new Item("Customer");
+			Assert.True(objCustomer.AddRestrictions("J2Order", "/Order/Customer"));
+			Assert.Equal(4, objCustomer.Length);
 			Item objStatus = new Item("Status");
 			objStatus.AddRestrictions("J2Order", "/Order/Status");
 			Assert.Equal(new object[] { "Open", "Closed" }, objStatus.Enumeration.ToArray());
@@ -62,8 +65,10 @@ namespace Brironix.UISigma.Tests
 
 			OrderForm objForm = NewForm();
 			objForm.AddScaReqDataRestrictions(new string[] { "Order", "xmlns=http://www.brironix.com/Order/1.1", ServerFixture.OrderSchema, m_objServer.Host },
-				new string[] { "Order", "Tag", "Number", "Number" }, new string[] { "Order", "Tag", "Line" }, new string[] { "Line", "Attribute", "No", "Qty" });
+				new string[] { "Order", "Tag", "Number", "Number" }, new string[] { "Order", "Tag", "Line" }, new string[] { "Line", "Attribute", "No", "Qty" },
+				new string[] { "Order", "Attribute", "currency", "Currency" });
 			Assert.Equal(8, objForm.Item("Number").MaxLength);
+			Assert.Equal(3, objForm.Item("Currency").Length);
 			Assert.True(objForm.Item("Qty").RequiredWhenEmpty);
 
 			Assert.True(DocumentSchemas.RegisterWSDLEx(new StringCollection { "EchoIn", "EchoOut" }, "http://scshost/wsdl/Echo.wsdl", null, m_objServer.Host));
@@ -90,9 +95,9 @@ namespace Brironix.UISigma.Tests
 			OrderForm objForm = NewForm();
 			Item objNumber = objForm.Item("Number");
 			objNumber.AddRestrictions("Order", "/Order/Number");
-			objForm.PutValue(objNumber, "x1", true);
+			objForm.PutValue(objNumber, "xA12", true);
 			Assert.Same(SevLevel.FatalError, objNumber.ErrSumSev);
-			Assert.Equal("The value does not match the pattern '[A-Z][0-9]+'.\nItem 'Number': the value 'x1' is not accepted.", objNumber.ErrSumDescr);
+			Assert.Equal("The value does not match the pattern '[A-Z][0-9]+'.\nItem 'Number': the value 'xA12' is not accepted.", objNumber.ErrSumDescr);
 			Assert.True(((IModel)objForm).ErrorItems.Contains(objNumber));
 			Assert.False(objForm.RestrictionErrors.IsEmpty("Order"));
 			CustomException objRefused = Assert.Throws<CustomException>(() => objForm.ScaCall(null, objNumber, "Order", "Order", CallType.ScaDES, "Order Manager", 0, 0, null, new string[0][]));

@@ -41,6 +41,8 @@ namespace Brironix.UISigma.Tests
 			IModels objModels = new Models();
 			objModels.Insert(objForm, null);
 			Assert.Same(objForm, objModels["OrderForm"]);
+			Assert.True(objModels.Contains(objForm));
+			Assert.False(objModels.Contains(NewForm()));
 		}
 
 		[Fact]
