@@ -113,19 +113,38 @@ namespace Brironix.UISigma.Behaviour
 		#region Private Class Declaration SchemaHelper
 		  private class SchemaHelper
 			{
+			/// <summary>
+			/// The schemas still being normalized up the chain of includes, by location.
+			/// </summary>
+			private static Hashtable objIncluding = new Hashtable();
+
 			public static void NormalizeIncludesEx(XmlSchema objSchema, string strSchemaHost)
 				{
 				string strTargetNs = objSchema.TargetNamespace;
-				foreach(XmlSchemaObject objItem in objSchema.Includes)
+				string strSourceUri = string.IsNullOrEmpty(objSchema.SourceUri) ? string.Empty : new Uri(objSchema.SourceUri).AbsoluteUri;
+				objIncluding[strSourceUri] = objSchema;
+				try
 					{
-					XmlSchemaInclude incItem = objItem as XmlSchemaInclude;
-					if(incItem!=null)
+					foreach(XmlSchemaObject objItem in objSchema.Includes)
 						{
-						// Included schemas are loaded by hand instead of through a resolver, so
-						// that the host token can be replaced and a missing target namespace can
-						// be filled in from the including schema.
-						incItem.Schema = GetNormalizedSchema(incItem.SchemaLocation, strTargetNs, strSchemaHost);
+						XmlSchemaInclude incItem = objItem as XmlSchemaInclude;
+						if(incItem!=null)
+							{
+							// Included schemas are loaded by hand instead of through a resolver, so
+							// that the host token can be replaced and a missing target namespace can
+							// be filled in from the including schema. A relative location is taken
+							// from the including schema's, and a schema that includes one of its
+							// includers back gets that includer as it is, so that a cycle ends.
+							string strUrl = incItem.SchemaLocation.Replace("//scshost/", "//" + strSchemaHost + "/");
+							if(strSourceUri!=string.Empty)
+								strUrl = new Uri(new Uri(strSourceUri), strUrl).AbsoluteUri;
+							incItem.Schema = objIncluding.ContainsKey(strUrl) ? (XmlSchema)objIncluding[strUrl] : GetNormalizedSchema(strUrl, strTargetNs, strSchemaHost);
+							}
 						}
+					}
+				finally
+					{
+					objIncluding.Remove(strSourceUri);
 					}
 				}
 
@@ -154,7 +173,7 @@ namespace Brironix.UISigma.Behaviour
 
 				XmlSchema nsIncItem = XmlSchema.Read(new XmlNodeReader(docWS), null);
 				// Normalising recursively lets nested includes get the same host and namespace
-				// treatment. A cycle of includes would recurse without end.
+				// treatment.
 				NormalizeIncludesEx(nsIncItem, strSchemaHost);
 				return nsIncItem;
 				}
@@ -207,8 +226,9 @@ namespace Brironix.UISigma.Behaviour
 					objDataIDNsManagersCache.Add(strDataID, objNsManager);
 					//Default identifier specified in WSDL file 
 					//But by the standard must be specified by @xmlns
+					//A schema without targetNamespace has the empty namespace
 					objNsManager.AddNamespace(string.Empty, 
-						objSchema.TargetNamespace);
+						objSchema.TargetNamespace ?? string.Empty);
 					//XML namspace identifier as a activity in Activity Diagram
 					objNsManager.AddNamespace("_", objNsManager.DefaultNamespace);
 					//Messaging infrastructure namespace 
@@ -247,7 +267,7 @@ namespace Brironix.UISigma.Behaviour
 				//Default identifier specified in WSDL file 
 				//But by the standard must be specified by @xmlns
 				objNsManager.AddNamespace(string.Empty, 
-					objSchema.TargetNamespace);
+					objSchema.TargetNamespace ?? string.Empty);
 				//XML namspace identifier as a activity in Activity Diagram
 				objNsManager.AddNamespace("_", objNsManager.DefaultNamespace);
 				//Messaging infrastructure namespace 
@@ -289,9 +309,13 @@ namespace Brironix.UISigma.Behaviour
 					strLocationUpdated = strLocationUpdated.Replace("//scshost/", "//" + strSchemaHost + "/");
 					Uri uri = new Uri(strLocationUpdated);
 					Stream objStream = (Stream) res.GetEntity(uri, null, typeof (Stream));
-					// Includes are resolved by NormalizeIncludesEx, and the reader has no
-					// resolver, so external references in the stream itself are not fetched.
-					XmlSchema objSchema = XmlSchema.Read(new XmlTextReader(objStream) { XmlResolver = null }, null);
+					XmlSchema objSchema;
+					using(objStream)
+						{
+						// Includes are resolved by NormalizeIncludesEx, and the reader has no
+						// resolver, so external references in the stream itself are not fetched.
+						objSchema = XmlSchema.Read(new XmlTextReader(strLocationUpdated, objStream) { XmlResolver = null }, null);
+						}
 					SchemaHelper.NormalizeIncludesEx(objSchema, strSchemaHost);
 					XmlSchemaSet schemaSet = new XmlSchemaSet();
 					schemaSet.Add(objSchema);
@@ -328,10 +352,11 @@ namespace Brironix.UISigma.Behaviour
 					objReq.Credentials = objCred;
 					HttpWebResponse objResp = (HttpWebResponse) objReq.GetResponse();
 					StreamReader objStreamReader = new StreamReader(objResp.GetResponseStream());						
+					string strWSDL = objStreamReader.ReadToEnd();
+					objStreamReader.Close();
 					XmlDocument objXmlDocWSDL = new XmlDocument();
 					objXmlDocWSDL.XmlResolver = null;
-					objXmlDocWSDL.LoadXml(objStreamReader.ReadToEnd());
-					objStreamReader.Close();
+					objXmlDocWSDL.LoadXml(strWSDL);
 					XmlNamespaceManager objNsManager = new XmlNamespaceManager(objXmlDocWSDL.NameTable);
 					objNsManager.AddNamespace("_", "http://schemas.xmlsoap.org/wsdl/");
 					// The embedded schema is taken to be the first child of wsdl:types. A document
@@ -351,13 +376,15 @@ namespace Brironix.UISigma.Behaviour
 						}
 					// Prefixes declared on wsdl:definitions are in scope for the embedded schema
 					// only inside the WSDL. They are copied onto the schema node so that they
-					// still resolve once the node is read on its own.
+					// still resolve once the node is read on its own, unless the schema declares
+					// the prefix itself.
 					foreach(XmlAttribute objAttr in objXmlDocWSDL.DocumentElement.Attributes)
 						{
-						if(objAttr.Prefix == "xmlns") objNodeSchema.Attributes.Append((XmlAttribute)objAttr.Clone());
+						if(objAttr.Prefix == "xmlns" && objNodeSchema.Attributes[objAttr.Name] == null) objNodeSchema.Attributes.Append((XmlAttribute)objAttr.Clone());
 						}
 					//Load and compile XmlSchema as XSD 
 					XmlSchema objSchema = XmlSchema.Read(new XmlNodeReader(objNodeSchema), null);
+					objSchema.SourceUri = strLocationUpdated;
 					SchemaHelper.NormalizeIncludesEx(objSchema, strSchemaHost);
 					// Compile also fills the post-compilation properties, such as
 					// ElementSchemaType, that GetSchemaElement reads.
@@ -552,10 +579,9 @@ namespace Brironix.UISigma.Behaviour
 				return null;
 			foreach(XmlSchemaObject objSchemaObject in objSchemaComplexType.Attributes)
 				{
-				// This direct cast throws if an XmlSchemaAttributeGroupRef is listed among the
-				// attributes.
-				XmlSchemaAttribute objSchemaAttribute = (XmlSchemaAttribute)objSchemaObject;
-				if(objSchemaAttribute.Name==strAttributeName)
+				// An XmlSchemaAttributeGroupRef listed among the attributes is passed over.
+				XmlSchemaAttribute objSchemaAttribute = objSchemaObject as XmlSchemaAttribute;
+				if(objSchemaAttribute!=null && objSchemaAttribute.Name==strAttributeName)
 					return objSchemaAttribute;
 				}
 			return null;

@@ -123,10 +123,9 @@ namespace Brironix.UISigma.Behaviour
 				{
 					strRsc = GetPrefix (rsc.Type) + ":" + rsc.ID;
 					strKey = rsc.Mdl + ":" + strRsc + ":" + rsc.Lng;
-					// Already cached resources are left out of the request. Duplicate entries in
-					// enmRscs are not filtered, so the same key can be requested twice and the
-					// second Add then throws.
-					if (ContainsKey (strKey)) continue;
+					// Already cached resources, and entries repeated in enmRscs, are left out of
+					// the request.
+					if (ContainsKey (strKey) || enmKeys.Contains (strKey)) continue;
 
 					// enmKeys keeps the request order; response units are matched to keys by
 					// position, so the server must answer one unit per requested unit in the same
@@ -162,10 +161,8 @@ namespace Brironix.UISigma.Behaviour
 				request.Credentials = System.Net.CredentialCache.DefaultCredentials;
 				request.Method = "POST";
 				request.ContentType = "text/xml";
-				// ContentLength counts characters, which equals the UTF-8 byte count only while
-				// the envelope is plain ASCII; non-ASCII module, file or language values make the
-				// two differ.
-				request.ContentLength = strSoap.Length;
+				// ContentLength counts the UTF-8 bytes that the writer sends.
+				request.ContentLength = System.Text.Encoding.UTF8.GetByteCount (strSoap);
 				request.UserAgent = m_objParams["useragent"];
 				try
 				{
@@ -190,6 +187,7 @@ namespace Brironix.UISigma.Behaviour
 					// the cast then throws, and the outer catch reports that error instead.
 					System.IO.StreamReader responseReaderErr = new System.IO.StreamReader(((System.Net.HttpWebResponse)e.Response).GetResponseStream());
 					string strResponceErr = responseReaderErr.ReadToEnd();
+					responseReaderErr.Close();
 					return new ServerError("Web server error: " + e.ToString() + "Responce: " + strResponceErr);
 				}
 
@@ -293,7 +291,7 @@ namespace Brironix.UISigma.Behaviour
 				request.Credentials = System.Net.CredentialCache.DefaultCredentials;
 				request.Method = "POST";
 				request.ContentType = "text/xml";
-				request.ContentLength = strSoap.Length;
+				request.ContentLength = System.Text.Encoding.UTF8.GetByteCount (strSoap);
 				request.UserAgent = m_objParams["useragent"];
 				try
 				{
@@ -316,6 +314,7 @@ namespace Brironix.UISigma.Behaviour
 				{
 					System.IO.StreamReader responseReaderErr = new System.IO.StreamReader(((System.Net.HttpWebResponse)e.Response).GetResponseStream());
 					string strResponceErr = responseReaderErr.ReadToEnd();
+					responseReaderErr.Close();
 					return new ServerError("Web server error: " + e.ToString() + "Responce: " + strResponceErr);
 				}
 
@@ -818,8 +817,8 @@ namespace Brironix.UISigma.Behaviour
 		}
 
 		/// <summary>
-		/// A model is added only when before is null and its name is not yet present; otherwise the
-		/// call does nothing.
+		/// A model is added when its name is not yet present. The table keeps no order, so before
+		/// places nothing.
 		/// </summary>
 		void IModels.Insert(IModel model, IModel before)
 		{
@@ -827,7 +826,7 @@ namespace Brironix.UISigma.Behaviour
 
 			if (!Contains(model.Name))
 			{
-				if (before == null) Add(model.Name, model);
+				Add(model.Name, model);
 			}
 		}
 

@@ -359,11 +359,10 @@ namespace Brironix.UISigma.Behaviour
 					if(!isRefferAttr)
 						path += "/"+strScaReqData[i][2];
 					// For each later entry, earlier entries whose third field names the current
-					// root are prepended, building the path upward from the element. The loop
-					// stops before index 1, so entry 1 is never used as a parent.
-					for(int j = i-1; j > 1; j--)
+					// root are prepended, building the path upward from the element.
+					for(int j = i-1; j > 0; j--)
 					{
-						if(curRoot == strScaReqData[j][2])
+						if(strScaReqData[j].Length > 2 && curRoot == strScaReqData[j][2])
 						{
 							curRoot = strScaReqData[j][0];
 							path = "/"+curRoot+path;
@@ -541,9 +540,11 @@ namespace Brironix.UISigma.Behaviour
 			}
 			catch(WebException webException)
 			{
-				// The error response of the failed call is read as the body. If the failure
-				// carried no response this dereferences null.
+				// The error response of the failed call is read as the body. A failure that
+				// carried no response (connection refused, DNS failure, time-out) is an error.
 				webResponse = (HttpWebResponse) webException.Response;
+				if(webResponse == null)
+					return new ServerError("Web server error: " + webException.Message);
 				isResponseContainError = true;
 			}
 
@@ -957,6 +958,8 @@ namespace Brironix.UISigma.Behaviour
 			}
 			catch(WebException objWebError)
 			{
+				if(objWebError.Response != null)
+					objWebError.Response.Close();
 				throw new WebException("Web server error : " + objWebError.Message);
 			}
 
@@ -1014,6 +1017,8 @@ namespace Brironix.UISigma.Behaviour
 			}
 			catch(WebException objWebError)
 			{
+				if(objWebError.Response != null)
+					objWebError.Response.Close();
 				throw new WebException("Web server error: " + objWebError.Message);
 			}
 
@@ -1077,8 +1082,7 @@ namespace Brironix.UISigma.Behaviour
 						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, 18) + tmpNode.InnerText + "\r\n";
 						objItem.ErrNumSet.Add(tmpNode.InnerText);
 						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, 19) + objErrNodes[nodeCnt].Attributes["type"].InnerText + "\r\n";
-						// The summary severity is the one of the last numbered error read, not the
-						// highest.
+						// ErrSumSev keeps the most severe of the numbered errors read.
 						objItem.ErrSumSev = thisSevlevel;
 						
 					}

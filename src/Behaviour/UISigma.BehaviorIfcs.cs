@@ -692,7 +692,8 @@ namespace Brironix.UISigma.Behaviour
 			ItemSetListEventArgs e = new ItemSetListEventArgs(OperType.Remove, index);
 			if (mustBindData && DualBinding)
 				OnDataBinding(this, e);
-			OnAdditDataBinding(this, e);
+			if (mustBindData)
+				OnAdditDataBinding(this, e);
 			// Removing the last row would leave the list empty. A placeholder row is appended
 			// unbound first, so after RemoveAt(index) the list holds exactly that empty row.
 			if (Count == 1)

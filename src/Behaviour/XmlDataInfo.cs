@@ -423,7 +423,7 @@ namespace Brironix.UISigma.Behaviour
 					if (qxml.Namespace == "" && oXml.Attributes.GetNamedItem("xmlns") == null)
 					{
 						XmlAttribute objAttr = objRootDoc.CreateAttribute("xmlns");
-						objAttr.InnerXml = this.m_objNsManager.DefaultNamespace;
+						objAttr.InnerXml = this.NsManager.DefaultNamespace;
 						oXml.Attributes.Append(objAttr);
 					}
 					if (strCurReqItem[2] != "")
@@ -1352,7 +1352,7 @@ namespace Brironix.UISigma.Behaviour
 			bool bNodeAlreadyExists = nodes.Count > 0;
 			// The MaxOccurs limit is not enforced for direct children of msg:dta, so several data
 			// roots may sit side by side there.
-			if (bNodeAlreadyExists && nodes.Count > schemaElement.MaxOccurs)
+			if (bNodeAlreadyExists && nodes.Count >= schemaElement.MaxOccurs)
 			{
 				XmlNode z = nodes[0].ParentNode;
 				if (z.LocalName != "dta" || z.NamespaceURI != "http://Brironix.com/InternalMessage/1.1")

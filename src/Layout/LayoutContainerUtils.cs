@@ -35,7 +35,7 @@ String strRscID,
 		}
 
 		public static string MakeAbsoluteUrl(string strUrl) {
-			if(strUrl.IndexOf("http://") != 0) {
+			if(!strUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !strUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase)) {
 				strUrl = "http://" + strUrl;
 			}
 			return(strUrl);

@@ -138,6 +138,11 @@ namespace Brironix.UISigma.Tests
 			Assert.Equal("C1", objSession.GetValue(strInfo + "_:CompanyInfo/_:Code"));
 			Assert.Equal("John Doe", objSession.GetValue(strInfo + "_:UserInfo/_:FullName"));
 			Assert.Equal("PRJ", objSession.GetValue(strInfo + "_:CompanyInfo/_:AccDims/_:AccDim[@index='1']/_:ShortName"));
+
+			// Request data with no namespace, for a data ID with no schema.
+			Assert.True(objForm.ScaCall(null, objForm.Item("Filter"), "Note", "Note", CallType.ScaReq, "Notes", 0, 0, null,
+				new string[] { "Note", "", "" }, new string[] { "Note", "Tag", "Text", "hi" }).IsEmpty());
+			Assert.Equal("hi", objForm.FindXmlDataInfo("Note").GetValue("/msg:msg/msg:req/msg:dta/Note/Text"));
 		}
 
 		// J6: run a generic query.

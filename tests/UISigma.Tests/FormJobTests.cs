@@ -1,5 +1,7 @@
 using System.Collections;
 using System.Collections.Specialized;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml;
 using Brironix.UISigma.Behaviour;
 using Brironix.UISigma.Layout;
@@ -70,6 +72,19 @@ namespace Brironix.UISigma.Tests
 			Assert.Equal(8, objForm.Item("Number").MaxLength);
 			Assert.Equal(3, objForm.Item("Currency").Length);
 			Assert.True(objForm.Item("Qty").RequiredWhenEmpty);
+			OrderForm objListForm = NewForm();
+			objListForm.AddScaReqDataRestrictions(new string[] { "Orders", "xmlns=http://www.brironix.com/Order/1.1", ServerFixture.OrderSchema, m_objServer.Host },
+				new string[] { "Order", "Tag", "Line" }, new string[] { "Line", "Attribute", "No", "Qty" });
+			Assert.True(objListForm.Item("Qty").RequiredWhenEmpty);
+
+			// The invoice schema and its types include each other; the invoice has an attribute group.
+			Assert.True(DocumentSchemas.RegisterSchemaEx("J2Invoice", "http://scshost/Schemas/Brironix/1.1/Invoice.xsd", m_objServer.Host));
+			Item objAmount = new Item("Amount");
+			Assert.True(objAmount.AddRestrictions("J2Invoice", "/Invoice/Amount"));
+			Assert.Equal(9, objAmount.TotalDigits);
+			Assert.True(new Item("InvoiceCurrency").AddRestrictions("J2Invoice", "/Invoice", "currency"));
+			Assert.True(DocumentSchemas.RegisterSchemaEx("J2Types", "http://scshost/Schemas/Brironix/1.1/OrderTypes.xsd", m_objServer.Host));
+			Assert.NotNull(DocumentSchemas.GetSlManager("J2Types"));
 
 			Assert.True(DocumentSchemas.RegisterWSDLEx(new StringCollection { "EchoIn", "EchoOut" }, "http://scshost/wsdl/Echo.wsdl", null, m_objServer.Host));
 			Item objText = new Item("Text");
@@ -241,6 +256,11 @@ namespace Brironix.UISigma.Tests
 			OrderForm objForm = new OrderForm(new NameValueCollection());
 			Assert.Equal("Server is not specified - 'svr' parameter is missing.", objForm.BindSecurity().ToString());
 			Assert.Equal("Server is not specified - 'svr' parameter is missing.", objForm.CheckLicense("ORDERS").ToString());
+			TcpListener objClosed = new TcpListener(IPAddress.Loopback, 0);
+			objClosed.Start();
+			objForm.Params["svr"] = "http://127.0.0.1:" + ((IPEndPoint)objClosed.LocalEndpoint).Port + "/";
+			objClosed.Stop();
+			Assert.StartsWith("Web server error: ", objForm.BindSecurity().ToString());
 		}
 
 		// J10: load language resources.
@@ -273,6 +293,9 @@ namespace Brironix.UISigma.Tests
 			TestLayout objLayout = new TestLayout();
 			LayoutContainerUtils.SetLayoutError(objLayout, objForm, "SO", "ORDERFORM", 4, new object[] { "B7", "ann" });
 			Assert.Equal("The order B7 is locked by ann.", objLayout.Error);
+			Assert.Equal("http://scs/a", LayoutContainerUtils.MakeAbsoluteUrl("scs/a"));
+			Assert.Equal("https://scs/a", LayoutContainerUtils.MakeAbsoluteUrl("https://scs/a"));
+			Assert.Equal("HTTP://scs/a", LayoutContainerUtils.MakeAbsoluteUrl("HTTP://scs/a"));
 		}
 	}
 }
