@@ -816,10 +816,9 @@ namespace Brironix.UISigma.Behaviour
 		}
 		
 		/// <summary>
-		/// Returns -1 when the value passes, or a code for the first rule it breaks, with param set
-		/// to the limit to put in the message. Checks run in a fixed order: type conversion (13),
-		/// enumeration (1), string length (3, 6, 9) and pattern (10), then digits (11, 2) and
-		/// numeric range (5, 4, 8, 7).
+		/// Returns -1 when the value passes, or the ItemRestrictErrCodes code of the first rule it
+		/// breaks, with param set to the limit to put in the message. Checks run in a fixed order:
+		/// type conversion, enumeration, string length and pattern, then digits and numeric range.
 		/// </summary>
 		private int CheckRestrictions(ref object param)
 		{
@@ -845,7 +844,7 @@ namespace Brironix.UISigma.Behaviour
 			} catch
 			{
 				param = m_strType;
-				return 13;
+				return (int)ItemRestrictErrCodes.NotMatchType;
 			}
 			
 			// When an enumeration is present it decides the result on its own. A match returns -1
@@ -857,7 +856,7 @@ namespace Brironix.UISigma.Behaviour
 					if(m_strValue==Enumeration[i].ToString())
 						return -1;
 				}
-				return 1;
+				return (int)ItemRestrictErrCodes.Enumeration;
 			}
 
 			if(m_strType=="string")
@@ -865,19 +864,19 @@ namespace Brironix.UISigma.Behaviour
 				if(Length>-1 && m_strValue.Length!=Length)
 				{
 					param=Length;
-					return 3;
+					return (int)ItemRestrictErrCodes.Length;
 				}
 				
 				if(MaxLength>0 && m_strValue.Length > MaxLength)
 				{
 					param=MaxLength;
-					return 6;
+					return (int)ItemRestrictErrCodes.MaxLength;
 				}
 
 				if(MinLength>-1 && m_strValue.Length < MinLength)
 				{
 					param=MinLength;
-					return 9;
+					return (int)ItemRestrictErrCodes.MinLength;
 				}
 
 				if(Patterns.Count>0)
@@ -888,7 +887,7 @@ namespace Brironix.UISigma.Behaviour
 						if(!objRegex.Match(m_strValue).Success)
 						{
 							param=Patterns[i].ToString();
-							return 10;
+							return (int)ItemRestrictErrCodes.Pattern;
 						}
 						objRegex = null;
 					}
@@ -904,7 +903,7 @@ namespace Brironix.UISigma.Behaviour
 				if(TotalDigits>-1 && m_strValue.Length > TotalDigits)
 				{
 					param=TotalDigits;
-					return 11;
+					return (int)ItemRestrictErrCodes.TotalDigits;
 				}
 			}
 			
@@ -916,7 +915,7 @@ namespace Brironix.UISigma.Behaviour
 				if(TotalDigits>-1 && intIndexPoint==-1&& m_strValue.Length > TotalDigits)				
 				{
 					param=TotalDigits;
-					return 11;
+					return (int)ItemRestrictErrCodes.TotalDigits;
 				}
 				
 				// The point itself is not counted. With TotalDigits 4, "12.34" has length 5 minus
@@ -925,7 +924,7 @@ namespace Brironix.UISigma.Behaviour
 				if(TotalDigits>-1 && intIndexPoint>-1&& m_strValue.Length-1 > TotalDigits)				
 				{
 					param=TotalDigits;
-					return 11;
+					return (int)ItemRestrictErrCodes.TotalDigits;
 				}
 				
 				// The fraction digits are the characters after the point. For "1.234", 5 - 1 - 1 =
@@ -933,7 +932,7 @@ namespace Brironix.UISigma.Behaviour
 				if(FractionDigits>-1 && intIndexPoint>-1 && m_strValue.Length-1-intIndexPoint > FractionDigits)
 				{
 					param=FractionDigits;
-					return 2;
+					return (int)ItemRestrictErrCodes.FractionDigits;
 				}
 			}
 
@@ -946,25 +945,25 @@ namespace Brironix.UISigma.Behaviour
 				if(dblValue > MaxInclusive)
 				{
 					param=MaxInclusive;
-					return 5;
+					return (int)ItemRestrictErrCodes.MaxInclusive;
 				}
 
 				if(dblValue >= MaxExclusive)
 				{
 					param=MaxExclusive;
-					return 4;
+					return (int)ItemRestrictErrCodes.MaxExclusive;
 				}
 
 				if(dblValue < MinInclusive)
 				{
 					param=MinInclusive;
-					return 8;
+					return (int)ItemRestrictErrCodes.MinInclusive;
 				}
 
 				if(dblValue <= MinExclusive)
 				{
 					param=MinExclusive;
-					return 7;
+					return (int)ItemRestrictErrCodes.MinExclusive;
 				}
 			}
 

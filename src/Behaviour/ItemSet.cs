@@ -1079,9 +1079,9 @@ namespace Brironix.UISigma.Behaviour
 						{
 							break;
 						}
-						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, 18) + tmpNode.InnerText + "\r\n";
+						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, (int)ScaCallErrCodes.ErrorNumber) + tmpNode.InnerText + "\r\n";
 						objItem.ErrNumSet.Add(tmpNode.InnerText);
-						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, 19) + objErrNodes[nodeCnt].Attributes["type"].InnerText + "\r\n";
+						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, (int)ScaCallErrCodes.SeverityLevel) + objErrNodes[nodeCnt].Attributes["type"].InnerText + "\r\n";
 						// ErrSumSev keeps the most severe of the numbered errors read.
 						objItem.ErrSumSev = thisSevlevel;
 						
@@ -1089,14 +1089,14 @@ namespace Brironix.UISigma.Behaviour
 					if(tmpNode.LocalName == "description")
 					{
 						strErrDescrTmp = tmpNode.InnerText;
-						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, 17) + strErrDescrTmp + "\r\n";
+						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, (int)ScaCallErrCodes.Description) + strErrDescrTmp + "\r\n";
 					}
 					if(tmpNode.LocalName == "NativeError")
 					{
-						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, 26) + tmpNode.InnerText + "\r\n";
+						strErrDescr = strErrDescr + objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, (int)ScaCallErrCodes.NativeError) + tmpNode.InnerText + "\r\n";
 					}
 					if(tmpNode.LocalName == "source")
-						strErrDescr = strErrDescr +objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, 16) + tmpNode.InnerText + "\r\n\r\n";
+						strErrDescr = strErrDescr +objRscData.GetByRef("SY", RscType.LNG, "UIBEHAVIOUR", strLan, (int)ScaCallErrCodes.Source) + tmpNode.InnerText + "\r\n\r\n";
 				}
 
 				// Each error is detached so that later binding of the response no longer sees it.

@@ -943,7 +943,7 @@ namespace Brironix.UISigma.Behaviour
 							// Error: invalid Boolean format
 							if (strNewValue != "true" && strNewValue != "false" && strNewValue != "0" && strNewValue != "1")
 							{
-								string strErrMessage = Lan.FormatString(66, "Invalid data format: there should be \"XML Boolean\", one of \"true\", \"false\", \"1\", \"0\", is \"{0}\".", strNewValue ) ;
+								string strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectBoolean, "Invalid data format: there should be \"XML Boolean\", one of \"true\", \"false\", \"1\", \"0\", is \"{0}\".", strNewValue ) ;
 								throw new XsdValidatingException(strErrMessage);
 							}
 						}
@@ -975,7 +975,7 @@ namespace Brironix.UISigma.Behaviour
 							}
 							if (bFormatException)
 							{
-								string strErrMessage = Lan.FormatString(67, "Invalid data format: there should be \"XML date\", \"yyyy-MM-dd\", is \"{0}\".", strNewValue ) ;
+								string strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectDate, "Invalid data format: there should be \"XML date\", \"yyyy-MM-dd\", is \"{0}\".", strNewValue ) ;
 								throw new XsdValidatingException(strErrMessage);
 							}
 						}
@@ -1001,7 +1001,7 @@ namespace Brironix.UISigma.Behaviour
 							}
 							if (bFormatException)
 							{
-								string strErrMessage = Lan.FormatString(68, "Invalid data format: there should be \"XML dateTime\", \"yyyy-MM-ddTHH:mm:sszzzzzz\", is \"{0}\".", strNewValue ) ;
+								string strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectDateTime, "Invalid data format: there should be \"XML dateTime\", \"yyyy-MM-ddTHH:mm:sszzzzzz\", is \"{0}\".", strNewValue ) ;
 								throw new XsdValidatingException(strErrMessage);
 							}
 						}
@@ -1025,12 +1025,12 @@ namespace Brironix.UISigma.Behaviour
 							catch (FormatException)
 							{
 								bFormatException = true;
-								strErrMessage = Lan.FormatString(69, "Invalid data format: there should be \"XML double\", is \"{0}\".", strNewValue );
+								strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectDouble, "Invalid data format: there should be \"XML double\", is \"{0}\".", strNewValue );
 							}
 							catch (OverflowException)
 							{
 								bFormatException = true;
-								strErrMessage = Lan.FormatString(70, "Invalid data format: \"XML double\" should be between \"{0}\" and \"{1}\", is \"{2}\".", double.MinValue.ToString(), double.MaxValue.ToString(), strNewValue );
+								strErrMessage = Lan.FormatString((int)ValidationErrCodes.OverflowDouble, "Invalid data format: \"XML double\" should be between \"{0}\" and \"{1}\", is \"{2}\".", double.MinValue.ToString(), double.MaxValue.ToString(), strNewValue );
 							}
 							if (bFormatException)
 							{
@@ -1057,12 +1057,12 @@ namespace Brironix.UISigma.Behaviour
 							catch (FormatException)
 							{
 								bFormatException = true;
-								strErrMessage = Lan.FormatString(71, "Invalid data format: there should be \"XML int\", is \"{0}\".", strNewValue );
+								strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectInt, "Invalid data format: there should be \"XML int\", is \"{0}\".", strNewValue );
 							}
 							catch (OverflowException)
 							{
 								bFormatException = true;
-								strErrMessage = Lan.FormatString(72, "Invalid data format: \"XML int\" should be between \"{0}\" and \"{1}\", is \"{2}\".", int.MinValue.ToString(), int.MaxValue.ToString(), strNewValue );
+								strErrMessage = Lan.FormatString((int)ValidationErrCodes.OverflowInt, "Invalid data format: \"XML int\" should be between \"{0}\" and \"{1}\", is \"{2}\".", int.MinValue.ToString(), int.MaxValue.ToString(), strNewValue );
 							}
 							if (bFormatException)
 							{
@@ -1110,7 +1110,7 @@ namespace Brironix.UISigma.Behaviour
 							}
 							if (bFormatException)
 							{
-								string strErrMessage = Lan.FormatString(73, "Invalid data format: there should be \"XML integer\", is \"{0}\".", strNewValue ) ;
+								string strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectInteger, "Invalid data format: there should be \"XML integer\", is \"{0}\".", strNewValue ) ;
 								throw new XsdValidatingException(strErrMessage);
 							}
 						}
@@ -1134,12 +1134,12 @@ namespace Brironix.UISigma.Behaviour
 							catch (FormatException)
 							{
 								bFormatException = true;
-								strErrMessage = Lan.FormatString(74, "Invalid data format: there should be \"XML long\", is \"{0}\".", strNewValue );
+								strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectLong, "Invalid data format: there should be \"XML long\", is \"{0}\".", strNewValue );
 							}
 							catch (OverflowException)
 							{
 								bFormatException = true;
-								strErrMessage = Lan.FormatString(75, "Invalid data format: \"XML long\" should be between \"{0}\" and \"{1}\", is \"{2}\".", long.MinValue.ToString(), long.MaxValue.ToString(), strNewValue );
+								strErrMessage = Lan.FormatString((int)ValidationErrCodes.OverflowLong, "Invalid data format: \"XML long\" should be between \"{0}\" and \"{1}\", is \"{2}\".", long.MinValue.ToString(), long.MaxValue.ToString(), strNewValue );
 							}
 							if (bFormatException)
 							{
@@ -1200,7 +1200,7 @@ namespace Brironix.UISigma.Behaviour
 							}
 							if (bFormatException)
 							{
-								string strErrMessage = Lan.FormatString(76, "Invalid data format: there should be \"XML nonNegativeInteger\", is \"{0}\".", strNewValue ) ;
+								string strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectNonNegativeInteger, "Invalid data format: there should be \"XML nonNegativeInteger\", is \"{0}\".", strNewValue ) ;
 								throw new XsdValidatingException(strErrMessage);
 							}
 						}
@@ -1247,7 +1247,7 @@ namespace Brironix.UISigma.Behaviour
 							}
 							if (bFormatException)
 							{
-								string strErrMessage = Lan.FormatString(77, "Invalid data format: there should be \"XML positiveInteger\", is \"{0}\".", strNewValue ) ;
+								string strErrMessage = Lan.FormatString((int)ValidationErrCodes.ExpectPositiveInteger, "Invalid data format: there should be \"XML positiveInteger\", is \"{0}\".", strNewValue ) ;
 								throw new XsdValidatingException(strErrMessage);
 							}
 						}
