@@ -305,8 +305,7 @@ namespace Brironix.UISigma.Behaviour
 					//Load and compile XmlSchema as XSD 
 					XmlUrlResolver res = new XmlUrlResolver();
 					res.Credentials = CredentialCache.DefaultCredentials;
-					string strLocationUpdated = strLocation;
-					strLocationUpdated = strLocationUpdated.Replace("//scshost/", "//" + strSchemaHost + "/");
+					string strLocationUpdated = strLocation.Replace("//scshost/", "//" + strSchemaHost + "/");
 					Uri uri = new Uri(strLocationUpdated);
 					Stream objStream = (Stream) res.GetEntity(uri, null, typeof (Stream));
 					XmlSchema objSchema;
@@ -325,9 +324,8 @@ namespace Brironix.UISigma.Behaviour
 					schemaSet.Compile();
 					objSchemaCache[strLocation] = objSchema;
 					}
-				catch(Exception exc)
+				catch(Exception)
 					{
-					string strError = exc.ToString();
 					return false;
 					}
 				}
@@ -346,8 +344,7 @@ namespace Brironix.UISigma.Behaviour
 				try
 					{
 					strSchemaHost = SubstituteDefHostIfEmpty(strSchemaHost);
-					string strLocationUpdated = strLocation;
-					strLocationUpdated = strLocationUpdated.Replace("//scshost/", "//" + strSchemaHost + "/");
+					string strLocationUpdated = strLocation.Replace("//scshost/", "//" + strSchemaHost + "/");
 					HttpWebRequest objReq = (HttpWebRequest) WebRequest.Create(strLocationUpdated);
 					objReq.Credentials = objCred;
 					HttpWebResponse objResp = (HttpWebResponse) objReq.GetResponse();
@@ -391,10 +388,8 @@ namespace Brironix.UISigma.Behaviour
 					objSchema.Compile(null);
 					objSchemaCache[strLocation] = objSchema;
 					}
-				catch(Exception exc)
+				catch(Exception)
 					{
-					string strError = exc.ToString();
-    
 					return false;
 					}
 				}

@@ -152,7 +152,7 @@ namespace Brironix.UISigma.Behaviour
 				System.Net.HttpWebRequest request;
 				try
 				{
-					request = (System.Net.HttpWebRequest) System.Net.WebRequest.Create (strMWServer + "scawww.dll?func=" + 31);
+					request = (System.Net.HttpWebRequest) System.Net.WebRequest.Create (strMWServer + "scawww.dll?func=31");
 				}
 				catch
 				{
@@ -213,10 +213,10 @@ namespace Brironix.UISigma.Behaviour
 					{
 						// A unit with no child nodes is not cached, so that key is requested again
 						// on the next call.
-						System.Array itms = System.Array.CreateInstance (typeof(string), items.Count);
+						string[] itms = new string[items.Count];
 						for (int j = 0; j < items.Count; j++)
 						{
-							itms.SetValue (items[j].InnerText, j);
+							itms[j] = items[j].InnerText;
 						}
 						// Add throws if the key already exists, which the outer catch turns into a
 						// ServerError.
@@ -282,7 +282,7 @@ namespace Brironix.UISigma.Behaviour
 				System.Net.HttpWebRequest request;
 				try
 				{
-					request = (System.Net.HttpWebRequest) System.Net.WebRequest.Create (strMWServer + "scawww.dll?func=" + 31);
+					request = (System.Net.HttpWebRequest) System.Net.WebRequest.Create (strMWServer + "scawww.dll?func=31");
 				}
 				catch
 				{
@@ -336,10 +336,10 @@ namespace Brironix.UISigma.Behaviour
 				// to the server.
 				if (nodes.Count > 0)
 				{
-					System.Array itms = System.Array.CreateInstance (typeof(string), nodes.Count);
+					string[] itms = new string[nodes.Count];
 					for (int i = 0; i < nodes.Count; i++)
 					{
-						itms.SetValue (nodes[i].InnerText, i);
+						itms[i] = nodes[i].InnerText;
 					}
 					Add (strKey, itms);
 				}

@@ -1207,7 +1207,7 @@ namespace Brironix.UISigma.Behaviour
 				if(ErrSumSev.IsEmpty())
 				{
 					ErrSumSev = SevLevel.FatalError;
-					ErrSumDescr = e.Message.ToString();
+					ErrSumDescr = e.Message;
 				}
 
 				CreateError(ErrSumSev, ErrSumDescr);

@@ -377,7 +377,7 @@ namespace Brironix.UISigma.Behaviour
 							XmlSchemaAttribute childAttr = DocumentSchemas.GetSchemaAttribute(schema,namespaceManager,path,strScaReqData[i][2]);
 							if(childAttr != null)
 							{
-								this.GetItem(strScaReqData[i][3]).AddRestrictions((childAttr == null)?null:childAttr);
+								this.GetItem(strScaReqData[i][3]).AddRestrictions(childAttr);
 							}
 						}
 						else
@@ -385,7 +385,7 @@ namespace Brironix.UISigma.Behaviour
 							XmlSchemaElement childElem = DocumentSchemas.GetSchemaElement(schema,namespaceManager,path);
 							if(childElem != null)
 							{
-								this.GetItem(strScaReqData[i][3]).AddRestrictions((childElem == null)?null:childElem);
+								this.GetItem(strScaReqData[i][3]).AddRestrictions(childElem);
 							}
 						}
 					}

@@ -66,7 +66,7 @@ namespace Brironix.UISigma.Behaviour
 			int idx = 1;
 			// m_strScaReqData must not be null. Rows are cloned so filled values never reach the
 			// stored template and repeated calls start again from the same nulls.
-			string[][] strThisData = (string[][]) Array.CreateInstance((typeof(string[])), m_strScaReqData.GetLength(0));
+			string[][] strThisData = new string[m_strScaReqData.Length][];
 			for(int i = 0; i < m_strScaReqData.Length; i++)
 			{
 				strThisData[i] = (string[]) m_strScaReqData[i].Clone();

@@ -572,7 +572,6 @@ namespace Brironix.UISigma.Behaviour
 			// unchanged, and an empty document throws here.
 			if (strScaReqData.Length != 0)
 			{
-				m_objXmlDoc = new XmlDocument();
 				m_objXmlDoc = this.GenerateMsgSection("", Params, null);
 				XmlNode objDataNode = this.m_objXmlDoc.SelectSingleNode("/msg:msg/msg:req/msg:dta", this.NsManager);
 				this.GenerateDtaSection("", objDataNode, strScaReqData);
@@ -611,7 +610,7 @@ namespace Brironix.UISigma.Behaviour
 						new string[]{"UserInfo", "Tag", "LanCode", _ibc.LanCode},
 						new string[]{"UserInfo", "Tag", "FullName", _isuc != null ? _isuc.UserFullName : ""}
 					};
-				this.GenerateDtaSection("dta", (XmlNode)objDataNode, oCtxReqData);
+				this.GenerateDtaSection("dta", objDataNode, oCtxReqData);
 
 				// This relies on the first row building SessionContext with CompanyInfo as its
 				// first child, so AccDims is added under CompanyInfo.
@@ -700,7 +699,7 @@ namespace Brironix.UISigma.Behaviour
 					new string[]{"TotalRecCount", "Attribute", "required", "true"}
 				};
 			
-			this.GenerateDtaSection("dta", (XmlNode)objDataNode, oCtxReqData);
+			this.GenerateDtaSection("dta", objDataNode, oCtxReqData);
 
 			// "dta" is registered only now so the nested paths below can be resolved; the outer
 			// ctx receives the print settings.
@@ -1090,8 +1089,7 @@ namespace Brironix.UISigma.Behaviour
 							else
 							{
 								// scanning for the stand-alone '+' or '-'
-								int i;
-								i = 0;
+								int i = 0;
 								if (strNewValue[i] == '+' || strNewValue[i] == '-')
 									i++;
 

@@ -20,8 +20,7 @@ namespace Brironix.UISigma.Behaviour
 		
 		public string LookupSchemaLocation(string uri)
 		{
-			object obj;
-			obj = _map[uri];
+			object obj = _map[uri];
 			if(obj != null)
 				return (string)obj;
 			else
@@ -34,8 +33,7 @@ namespace Brironix.UISigma.Behaviour
 		/// </summary>
 		public string LookupUriSchemaLocation(string uri)
 		{
-			string strSchemaLocation;
-			strSchemaLocation = LookupSchemaLocation(uri);
+			string strSchemaLocation = LookupSchemaLocation(uri);
 			if(strSchemaLocation == null)
 			{
 				return null;
