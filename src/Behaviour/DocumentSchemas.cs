@@ -150,32 +150,32 @@ namespace Brironix.UISigma.Behaviour
 
 			private static XmlSchema GetNormalizedSchema(string strUrl, string strTargetNamespace, string strSchemaHost)
 				{
-				XmlDocument docWS = new XmlDocument();
+				XmlDocument docSchema = new XmlDocument();
 				// The "//scshost/" token in a schema location is replaced with the configured
 				// host.
-				docWS.Load(strUrl.Replace("//scshost/", "//" + strSchemaHost + "/"));
-				XmlElement xeWS = docWS.DocumentElement;
-				if(xeWS!=null)
+				docSchema.Load(strUrl.Replace("//scshost/", "//" + strSchemaHost + "/"));
+				XmlElement xeSchema = docSchema.DocumentElement;
+				if(xeSchema!=null)
 					{
 					// A chameleon include with no targetNamespace takes over the namespace of the
 					// schema that includes it, and also becomes the default namespace so that its
 					// unprefixed type references still resolve.
-					if(xeWS.Attributes.GetNamedItem("targetNamespace")==null)
+					if(xeSchema.Attributes.GetNamedItem("targetNamespace")==null)
 						{
-						XmlAttribute attTns = docWS.CreateAttribute("targetNamespace");
+						XmlAttribute attTns = docSchema.CreateAttribute("targetNamespace");
 						attTns.Value = strTargetNamespace;
-						xeWS.Attributes.Append(attTns);
-						XmlAttribute attXmlns = docWS.CreateAttribute("xmlns");
+						xeSchema.Attributes.Append(attTns);
+						XmlAttribute attXmlns = docSchema.CreateAttribute("xmlns");
 						attXmlns.Value = strTargetNamespace;
-						xeWS.Attributes.Append(attXmlns);
+						xeSchema.Attributes.Append(attXmlns);
 						}
 					}
 
-				XmlSchema nsIncItem = XmlSchema.Read(new XmlNodeReader(docWS), null);
+				XmlSchema incSchema = XmlSchema.Read(new XmlNodeReader(docSchema), null);
 				// Normalising recursively lets nested includes get the same host and namespace
 				// treatment.
-				NormalizeIncludesEx(nsIncItem, strSchemaHost);
-				return nsIncItem;
+				NormalizeIncludesEx(incSchema, strSchemaHost);
+				return incSchema;
 				}
 			}
 		#endregion

@@ -93,7 +93,7 @@ namespace Brironix.UISigma.Behaviour
 			try
 			{
 				string strRsc, strKey;
-				System.Collections.Specialized.StringCollection enmKeys = new System.Collections.Specialized.StringCollection();
+				System.Collections.Specialized.StringCollection colKeys = new System.Collections.Specialized.StringCollection();
 				string strSoap = "<?xml version='1.0' encoding='UTF-8'?>";
 				strSoap += "<soapenv:Envelope xmlns:soapenv='http://schemas.xmlsoap.org/soap/envelope/'>";
 
@@ -125,18 +125,18 @@ namespace Brironix.UISigma.Behaviour
 					strKey = rsc.Mdl + ":" + strRsc + ":" + rsc.Lng;
 					// Already cached resources, and entries repeated in enmRscs, are left out of
 					// the request.
-					if (ContainsKey (strKey) || enmKeys.Contains (strKey)) continue;
+					if (ContainsKey (strKey) || colKeys.Contains (strKey)) continue;
 
-					// enmKeys keeps the request order; response units are matched to keys by
+					// colKeys keeps the request order; response units are matched to keys by
 					// position, so the server must answer one unit per requested unit in the same
 					// order.
-					enmKeys.Add (strKey);
+					colKeys.Add (strKey);
 					strSoap += "<sca:unit module='" + System.Security.SecurityElement.Escape (rsc.Mdl) +
 						"' file='" + System.Security.SecurityElement.Escape (strRsc) + "' lan='" + System.Security.SecurityElement.Escape (rsc.Lng) + "'/>";
 				}
 				// Returning before the server is checked means a call with nothing missing
 				// succeeds even without an "svr" parameter.
-				if (enmKeys.Count == 0)
+				if (colKeys.Count == 0)
 					return null; // No missing resources
 				strSoap += "</sca:MultipleModuleStringRequest>";
 				strSoap += "</soapenv:Body>";
@@ -144,8 +144,8 @@ namespace Brironix.UISigma.Behaviour
 
 				string strMWServer = m_objParams["svr"];
 				if (strMWServer == null) return new ServerError ("Server is not specified - 'svr' parameter is missing.");
-				int iAddress = strMWServer.Length;
-				if (iAddress > 0 && strMWServer[iAddress - 1] != '/') {
+				int iLength = strMWServer.Length;
+				if (iLength > 0 && strMWServer[iLength - 1] != '/') {
 					strMWServer += "/";
 				}
 
@@ -220,7 +220,7 @@ namespace Brironix.UISigma.Behaviour
 						}
 						// Add throws if the key already exists, which the outer catch turns into a
 						// ServerError.
-						Add (enmKeys[i], itms);
+						Add (colKeys[i], itms);
 					}
 				}
 			}
@@ -274,8 +274,8 @@ namespace Brironix.UISigma.Behaviour
 
 				string strMWServer = m_objParams["svr"];
 				if (strMWServer == null) return new ServerError ("Server is not specified - 'svr' parameter is missing.");
-				int iAddress = strMWServer.Length;
-				if (iAddress > 0 && strMWServer[iAddress - 1] != '/') {
+				int iLength = strMWServer.Length;
+				if (iLength > 0 && strMWServer[iLength - 1] != '/') {
 					strMWServer += "/";
 				}
 

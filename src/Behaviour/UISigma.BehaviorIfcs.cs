@@ -122,15 +122,15 @@ namespace Brironix.UISigma.Behaviour
 		{
 			get
 			{
-				return NextDelegate_;
+				return m_objNextDelegate;
 			}
 
 			set
 			{
-				NextDelegate_ = value;
+				m_objNextDelegate = value;
 			}
 		}
-		private ItemValidateEventHandler NextDelegate_ = null;
+		private ItemValidateEventHandler m_objNextDelegate = null;
 		#endregion Properties NextDelegate
 	}
 
@@ -1182,16 +1182,16 @@ namespace Brironix.UISigma.Behaviour
             {
                 names[2] = printingDocument.Substring(index + 1, printingDocument.Length - index - 1);       // Document name
 
-                string os = printingDocument.Substring(0, index);                       // All rest
-                index = os.LastIndexOf('/');
+                string dirs = printingDocument.Substring(0, index);                       // All rest
+                index = dirs.LastIndexOf('/');
                 if (index == -1)
                     // Only name and single directory
-                    names[0] = os;
+                    names[0] = dirs;
                 else
                 {
                     // Directory structure of some level
-                    names[0] = os.Substring(0, index);              // Module name
-                    names[1] = os.Substring(index + 1, os.Length - index - 1);     // Subdirectory name
+                    names[0] = dirs.Substring(0, index);              // Module name
+                    names[1] = dirs.Substring(index + 1, dirs.Length - index - 1);     // Subdirectory name
                 }
             }
             return names;

@@ -387,7 +387,7 @@ namespace Brironix.UISigma.Behaviour
 		private void GenerateDtaSection(string strDtaPrefix, XmlNode objDtaRoot, string[][] strScaReqData)
 		{
 			XmlDocument objRootDoc = objDtaRoot.OwnerDocument == null ? (XmlDocument)objDtaRoot : objDtaRoot.OwnerDocument;
-			XmlNamespaceManager objNsNgr = new XmlNamespaceManager(new NameTable());
+			XmlNamespaceManager objNsMgr = new XmlNamespaceManager(new NameTable());
 
 			XmlNode objCurNode;
 
@@ -415,9 +415,9 @@ namespace Brironix.UISigma.Behaviour
 					objCurNode = ((IHasXmlNode)objNavigator).GetNode();
 					if (strCurReqItem[1] != "")
 					{
-						XmlHelper.ParceSelectionNamespaces(strCurReqItem[1], objNsNgr);
+						XmlHelper.ParceSelectionNamespaces(strCurReqItem[1], objNsMgr);
 					}
-					qxml = XmlHelper.UnqualifyName(strCurReqItem[0], objNsNgr);
+					qxml = XmlHelper.UnqualifyName(strCurReqItem[0], objNsMgr);
 					oXml = objRootDoc.CreateElement(strDtaPrefix, qxml.Name, qxml.Namespace);
 					objCurNode.AppendChild(oXml);
 					if (qxml.Namespace == "" && oXml.Attributes.GetNamedItem("xmlns") == null)
@@ -435,7 +435,7 @@ namespace Brironix.UISigma.Behaviour
 					continue;
 				}
 
-				qxml = XmlHelper.UnqualifyName(strCurReqItem[0], objNsNgr);
+				qxml = XmlHelper.UnqualifyName(strCurReqItem[0], objNsMgr);
 
 				XPathNavigator nav = objNavigator;
 				// The parent is the last element in document order with the given name, so rows
@@ -455,7 +455,7 @@ namespace Brironix.UISigma.Behaviour
 					{
 							// Tag
 						case "Tag":
-							qxml = XmlHelper.UnqualifyName(strCurReqItem[2], objNsNgr);
+							qxml = XmlHelper.UnqualifyName(strCurReqItem[2], objNsMgr);
 							oXml = objRootDoc.CreateElement(strDtaPrefix, qxml.Name, qxml.Namespace);
 							objCurNode.AppendChild(oXml);
 							if (strCurReqItem.Length>3)
@@ -632,11 +632,11 @@ namespace Brironix.UISigma.Behaviour
 							int _c = 0;
 							while (!_rs.EOF)
 							{
-								XmlNode oCtxNode3X = objRootNode.CreateElement("dta", "AccDim", "http://www.syrarel.net/SessionContext/1.1");
-								oCtxNode2.AppendChild(oCtxNode3X);
+								XmlNode oCtxNode3 = objRootNode.CreateElement("dta", "AccDim", "http://www.syrarel.net/SessionContext/1.1");
+								oCtxNode2.AppendChild(oCtxNode3);
 								XmlAttribute oCtxAttr3 = objRootNode.CreateAttribute("index");
 								oCtxAttr3.Value = _c.ToString();
-								oCtxNode3X.Attributes.Append(oCtxAttr3);
+								oCtxNode3.Attributes.Append(oCtxAttr3);
 								// Name, ShortName, ...
 								ADODB.Fields _fs = _rs.Fields;
 								if (_fs != null)
@@ -646,14 +646,14 @@ namespace Brironix.UISigma.Behaviour
 									{
 										XmlNode oCtxNode4 = objRootNode.CreateElement("dta", "Name", "http://www.syrarel.net/SessionContext/1.1");
 										oCtxNode4.InnerText = oField.Value?.ToString();
-										oCtxNode3X.AppendChild(oCtxNode4);
+										oCtxNode3.AppendChild(oCtxNode4);
 									}
 									oField = _fs["ShortName"];
 									if (oField != null)
 									{
 										XmlNode oCtxNode4 = objRootNode.CreateElement("dta", "ShortName", "http://www.syrarel.net/SessionContext/1.1");
 										oCtxNode4.InnerText = oField.Value?.ToString();
-										oCtxNode3X.AppendChild(oCtxNode4);
+										oCtxNode3.AppendChild(oCtxNode4);
 									}
 								}
 								_rs.MoveNext();
@@ -1341,8 +1341,8 @@ namespace Brironix.UISigma.Behaviour
 				int n = xPath.LastIndexOf("[");
 				if (n != -1)
 				{
-					XmlNode obxml = this.m_objXmlDoc.SelectSingleNode(xPath, this.NsManager);
-					bAlreadyHasAPredicate = obxml != null;
+					XmlNode predicateNode = this.m_objXmlDoc.SelectSingleNode(xPath, this.NsManager);
+					bAlreadyHasAPredicate = predicateNode != null;
 				}
 			}
 			XmlNodeList nodes = this.m_objXmlDoc.SelectNodes(xPath, this.NsManager);
@@ -1352,8 +1352,8 @@ namespace Brironix.UISigma.Behaviour
 			// roots may sit side by side there.
 			if (bNodeAlreadyExists && nodes.Count >= schemaElement.MaxOccurs)
 			{
-				XmlNode z = nodes[0].ParentNode;
-				if (z.LocalName != "dta" || z.NamespaceURI != "http://Brironix.com/InternalMessage/1.1")
+				XmlNode nodesParent = nodes[0].ParentNode;
+				if (nodesParent.LocalName != "dta" || nodesParent.NamespaceURI != "http://Brironix.com/InternalMessage/1.1")
 				{
 					throw new Exception( string.Format("can't create node by given XPath {0}. Count of nodes can't exceed {1} nodes", xPath, schemaElement.MaxOccurs ) );
 				}
@@ -1472,7 +1472,7 @@ namespace Brironix.UISigma.Behaviour
 		public void RemoveNode(string xPath)
 		{
 			XmlSchemaElement schemaElement = this.GetSchemaElement(xPath);
-			string nLookupXPath = xPath;
+			string lookupXPath = xPath;
 			// The count check uses the path without its final predicate so it counts all siblings,
 			// not just the one that matches.
 			if (xPath.EndsWith("]")) // there is a XPath predicate; node count can't be limited in this case
@@ -1480,13 +1480,13 @@ namespace Brironix.UISigma.Behaviour
 				int n = xPath.LastIndexOf("[");
 				if (n != -1)
 				{
-					nLookupXPath = xPath.Substring(0, n);
+					lookupXPath = xPath.Substring(0, n);
 				}
 			}
-			XmlNodeList nodes = this.m_objXmlDoc.SelectNodes(nLookupXPath, this.NsManager);
+			XmlNodeList nodes = this.m_objXmlDoc.SelectNodes(lookupXPath, this.NsManager);
 			// Removal is refused when it would leave fewer nodes than MinOccurs allows; roots
 			// directly under dta are exempt.
-			if (nodes.Count <= schemaElement.MinOccurs && !this.IsRootElement(nLookupXPath))
+			if (nodes.Count <= schemaElement.MinOccurs && !this.IsRootElement(lookupXPath))
 			{
 				throw new Exception( string.Format("can't delete node by given XPath {0}. Count of nodes can't be less then {1} nodes", xPath, schemaElement.MinOccurs ) );
 			}
