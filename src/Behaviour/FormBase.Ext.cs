@@ -184,7 +184,7 @@ namespace Brironix.UISigma.Behaviour
 				catch (System.Net.WebException e)
 				{
 					// e.Response is null when no HTTP answer arrived (DNS or connection failure);
-					// the cast then throws, and the outer catch reports that error instead.
+					// reading it then throws, and the outer catch reports that error instead.
 					System.IO.StreamReader responseReaderErr = new System.IO.StreamReader(((System.Net.HttpWebResponse)e.Response).GetResponseStream());
 					string strResponceErr = responseReaderErr.ReadToEnd();
 					responseReaderErr.Close();
@@ -200,7 +200,7 @@ namespace Brironix.UISigma.Behaviour
 				System.Xml.XmlNamespaceManager nsmgr = new System.Xml.XmlNamespaceManager(xmldoc.NameTable); 
 				nsmgr.AddNamespace("soapenv", "http://schemas.xmlsoap.org/soap/envelope/");
 				nsmgr.AddNamespace("sca", "urn:syrarel-com:wsdl-soap-doc-literal");
-				// blnFault is never set in the shown code, so this branch does not run.
+				// blnFault is never set, so this branch does not run.
 				if (blnFault)
 				{
 					return new ServerError(xmldoc,nsmgr);
