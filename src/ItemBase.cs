@@ -63,7 +63,7 @@ namespace Brironix.UISigma
 
 			#region Protected
 
-			protected new ComplexTransaction ActionTransaction
+			protected ComplexTransaction ActionTransaction
 			{
 				get
 				{

@@ -78,7 +78,7 @@ namespace Brironix.UISigma {
         /// <summary>
         /// Commits the transaction
         /// </summary>
-		public new void Commit() {
+		public void Commit() {
             // Sub-transactions commit in insertion order; the first failure stops the loop, so
             // later ones are never committed.
             BeginCommit();            

@@ -962,7 +962,7 @@ namespace Brironix.UISigma.Behaviour
 							{
 								// xs:date accepts a date with or without a time zone offset, e.g.
 								// "2001-02-03" or "2001-02-03+01:00".
-								DateTime d = XmlConvert.ToDateTime(strNewValue, 
+								XmlConvert.ToDateTime(strNewValue, 
 									  new string[] {
 													 "yyyy-MM-ddzzzzzz" 
 													 , "yyyy-MM-dd"
@@ -992,7 +992,7 @@ namespace Brironix.UISigma.Behaviour
 							bool bFormatException = false;
 							try
 							{
-								DateTime d = XmlConvert.ToDateTime(strNewValue);
+								XmlConvert.ToDateTime(strNewValue);
 							}
 							catch (FormatException)
 							{
@@ -1019,7 +1019,7 @@ namespace Brironix.UISigma.Behaviour
 							string strErrMessage = string.Empty;
 							try
 							{
-								double d = XmlConvert.ToDouble(strNewValue);
+								XmlConvert.ToDouble(strNewValue);
 							}
 							catch (FormatException)
 							{
@@ -1051,7 +1051,7 @@ namespace Brironix.UISigma.Behaviour
 							string strErrMessage = string.Empty;
 							try
 							{
-								int n = XmlConvert.ToInt32(strNewValue);
+								XmlConvert.ToInt32(strNewValue);
 							}
 							catch (FormatException)
 							{
@@ -1127,7 +1127,7 @@ namespace Brironix.UISigma.Behaviour
 							string strErrMessage = string.Empty;
 							try
 							{
-								long n = XmlConvert.ToInt64(strNewValue);
+								XmlConvert.ToInt64(strNewValue);
 							}
 							catch (FormatException)
 							{
