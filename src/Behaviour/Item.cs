@@ -767,7 +767,7 @@ namespace Brironix.UISigma.Behaviour
 			if (objSchemaAttribute.AttributeSchemaType == null) return false;
 			if (objSchemaAttribute.AttributeSchemaType.GetType() != typeof(XmlSchemaSimpleType)) return false;
 
-			return AddRestrictions((XmlSchemaSimpleType)objSchemaAttribute.AttributeSchemaType);
+			return AddRestrictions(objSchemaAttribute.AttributeSchemaType);
 		}
 
 		/// <summary>

@@ -1285,7 +1285,7 @@ namespace Brironix.UISigma.Behaviour
 		protected SevLevel ScaPrint(Item objItem, string strDataID, string strScaReqID, string strPrintManager, string strPrintedDocument, int intLifeTime, int intBatchSize,
 			string exportFormat, params string[][] strScaReqData)
 		{
-			return ScaPrint(objItem, strDataID, strScaReqID, strPrintManager, strPrintedDocument, intLifeTime, intBatchSize, exportFormat, (string)null, null, strScaReqData);
+			return ScaPrint(objItem, strDataID, strScaReqID, strPrintManager, strPrintedDocument, intLifeTime, intBatchSize, exportFormat, null, null, strScaReqData);
 		}
 
 

@@ -479,7 +479,7 @@ namespace Brironix.UISigma.Behaviour
 			//Insignificant restriction for the top group
 			if (elementReference.IndexOf("/") != elementReference.LastIndexOf("/"))
 			{
-				System.Xml.Schema.XmlSchemaParticle elementParent = element as System.Xml.Schema.XmlSchemaParticle;
+				System.Xml.Schema.XmlSchemaParticle elementParent = element;
 				MinOccurs = Decimal.ToInt32(elementParent.MinOccurs);
 
 				decimal maxOccurs = elementParent.MaxOccurs;
@@ -573,7 +573,7 @@ namespace Brironix.UISigma.Behaviour
 		{
 			// New rows are clones of the prototype, and Add also shares row 0's shared properties
 			// with the clone.
-			int index = Add((ItemSet)Prototype.CloneItemSet());
+			int index = Add(Prototype.CloneItemSet());
 			ItemSet itemSet = this[index];
 			itemSet.SetListItemRsc(itemSet);
 			ItemSetListEventArgs e = new ItemSetListEventArgs(OperType.Append, index);
