@@ -129,10 +129,10 @@ namespace Brironix.UISigma.Tests
 
 			IMyItem objBase = new ItemBase("Base");
 			objBase.Val = 5;
-			((IObject)objBase).ActionTransaction.Begin();
+			objBase.ActionTransaction.Begin();
 			objBase.Val = 6;
 			Assert.Equal(5, objBase.Val);
-			((IObject)objBase).ActionTransaction.Commit();
+			objBase.ActionTransaction.Commit();
 			Assert.Equal(6, objBase.Val);
 
 			Item objNumber = objForm.Item("Number");
